@@ -106,6 +106,11 @@ namespace ObroVik.Projects.Common
 		public const UInt32 TOKEN_ALL_ACCESS = TOKEN_ALL_ACCESS_P | TOKEN_ADJUST_SESSIONID;
 
 		/// <summary>
+		/// The code GetBinaryType reports for a 64-bit Windows executable.
+		/// </summary>
+		public const UInt32 SCS_64BIT_BINARY = 6;
+
+		/// <summary>
 		/// These are the type codes reported in lpType by RegQueryValueEx and passed as dwType to
 		/// RegSetValueEx.
 		/// </summary>

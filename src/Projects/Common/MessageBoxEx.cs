@@ -1,7 +1,10 @@
 /*
  * Names dialog outcomes as strings, including a timeout, and gives buttons as bits that combine
- * into sets, plus a plain sequential icon list.
+ * into sets, plus a plain sequential icon list. MessageBoxEx is one message box of the product:
+ * its caption, icons, text and standard buttons, shown in a MessageBoxExForm.
  */
+using System;
+using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
@@ -33,6 +36,10 @@ namespace ObroVik.Projects.Common {
 		RetryCancel = Retry | Cancel,
 		YesNo = Yes | No,
 		YesNoCancel = Yes | No | Cancel,
+		/// <summary>
+		/// No default button asked for: each button set then makes its first button the default.
+		/// </summary>
+		Noneset = Ok,
 	}
 	internal enum MessageBoxExIcon {
 		None = 0,
@@ -44,5 +51,68 @@ namespace ObroVik.Projects.Common {
 		Question = 6,
 		Stop = 7,
 		Warning = 8,
+	}
+
+	internal class MessageBoxEx : IDisposable {
+		private MessageBoxExForm form = new MessageBoxExForm();
+
+		public string Caption {
+			get { return form.Text; }
+			set { form.Text = value; }
+		}
+		public Font Font {
+			get { return form.Font; }
+			set { form.Font = value; }
+		}
+		public Icon AppIcon {
+			get { return form.Icon; }
+			set { form.Icon = value; }
+		}
+		public bool ShowAppIcon {
+			get { return form.ShowIcon; }
+			set { form.ShowIcon = value; }
+		}
+		public FormStartPosition StartPosition {
+			get { return form.StartPosition; }
+			set { form.StartPosition = value; }
+		}
+		public MessageBoxExIcon Icon {
+			set { form.MessageIcon = value; }
+		}
+		public string Text {
+			get { return form.Message; }
+			set { form.Message = value; }
+		}
+		public MessageBoxExForm NativeForm {
+			get { return form; }
+		}
+
+		/// <summary>
+		/// Adds a standard button, captioned and valued with its MessageBoxExResult string.
+		/// </summary>
+		public MessageBoxExButton AddButton(MessageBoxExButtons button, bool isDefault) {
+			MessageBoxExButton item = new MessageBoxExButton();
+			switch (button) {
+				case MessageBoxExButtons.Cancel: item.Value = MessageBoxExResult.Cancel; break;
+				case MessageBoxExButtons.Yes: item.Value = MessageBoxExResult.Yes; break;
+				case MessageBoxExButtons.No: item.Value = MessageBoxExResult.No; break;
+				case MessageBoxExButtons.Abort: item.Value = MessageBoxExResult.Abort; break;
+				case MessageBoxExButtons.Retry: item.Value = MessageBoxExResult.Retry; break;
+				case MessageBoxExButtons.Ignore: item.Value = MessageBoxExResult.Ignore; break;
+				default: item.Value = MessageBoxExResult.Ok; break;
+			}
+			item.Text = item.Value;
+			item.IsDefaultButton = isDefault;
+			form.AddButton(item);
+			return item;
+		}
+
+		public string Show(IWin32Window owner) {
+			return form.ShowMessage(owner);
+		}
+
+		public void Dispose() {
+			form.Dispose();
+		}
 	}
 }

@@ -133,6 +133,11 @@ namespace ObroVik.Projects.Common
 			SucessRebootRequired = 3010,
 			E_Fail = 0x80004005,
 		}
+
+		internal enum MsiInstallContext : uint
+		{
+			All = 7,
+		}
 		#endregion
 
 		#region StrongNameSignatureGeneration
@@ -1267,7 +1272,52 @@ namespace ObroVik.Projects.Common
 			return pia[0];
 		}
 
-		
+
+		/// <summary>
+		/// Reads the versions of a type library registered under HKEY_CLASSES_ROOT\TypeLib, ordered by
+		/// version so that the newest is last; pathName gets the newest one's type library path.
+		/// </summary>
+		private static SortedList FindInterops(string typeLibID, out string pathName)
+		{
+			SortedList result = new SortedList();
+			pathName = string.Empty;
+			using (OBDELIXRegistry node = OBDELIXRegistry.ClassesRoot.OpenKey("TypeLib\\" + typeLibID, false))
+			{
+				if (node.CurrentKey != null)
+				{
+					foreach (string version in node.CurrentKey.GetSubKeyNames())
+					{
+						string[] ver = version.Split('.');
+						if (ver.Length != 2)
+							continue;
+						PIAInfo pia = new PIAInfo();
+						pia.Major = Convert.ToInt32(ver[0], 16);
+						pia.Minor = Convert.ToInt32(ver[1], 16);
+						pia.TlbFullPath = string.Empty;
+						using (OBDELIXRegistry versionKey = OBDELIXRegistry.OpenSubKey(node, version, false))
+						{
+							pia.PiaFullName = (string)versionKey.CurrentKey.GetValue("PrimaryInteropAssemblyName", string.Empty);
+							foreach (string platform in new string[] { "0\\win32", "0\\win64" })
+							{
+								using (OBDELIXRegistry tlbKey = OBDELIXRegistry.OpenSubKey(versionKey, platform, false))
+								{
+									if (tlbKey.CurrentKey != null)
+									{
+										pia.TlbFullPath = (string)tlbKey.CurrentKey.GetValue(string.Empty, string.Empty);
+										break;
+									}
+								}
+							}
+						}
+						result[((long)pia.Major << 32) | (uint)pia.Minor] = pia;
+					}
+				}
+			}
+			if (result.Count > 0)
+				pathName = ((PIAInfo)result.GetByIndex(result.Count - 1)).TlbFullPath;
+			return result;
+		}
+
 		public static ArrayList CreateInterops(string newProjectLocation, string obdelixBinDir, 
 			string importerPath, bool versionNeutral, string[] interopIDs, 
 			string[] interopNamespaces, string[] interopList, string snkFile, bool sigh)
@@ -3198,11 +3248,6 @@ namespace ObroVik.Projects.Common
                     messageBox.AddButton(MessageBoxExButtons.Retry, defaultButton == MessageBoxExButtons.Retry);
                     messageBox.NativeForm.CustomCancelButton = messageBox.AddButton(MessageBoxExButtons.Ignore, defaultButton == MessageBoxExButtons.Ignore);
                 }
-                else if ((buttons & MessageBoxExButtons.Cancel) == MessageBoxExButtons.Cancel)
-                {
-                    messageBox.AddButton(MessageBoxExButtons.Ok, defaultButton == MessageBoxExButtons.Noneset ? true : false);
-                    messageBox.NativeForm.CustomCancelButton = messageBox.AddButton(MessageBoxExButtons.Cancel, defaultButton == MessageBoxExButtons.Cancel);
-                }
                 else if ((buttons & MessageBoxExButtons.Retry) == MessageBoxExButtons.Retry &&
                     (buttons & MessageBoxExButtons.Cancel) == MessageBoxExButtons.Cancel)
                 {
@@ -3211,15 +3256,6 @@ namespace ObroVik.Projects.Common
                     else
                         messageBox.AddButton(MessageBoxExButtons.Retry, defaultButton == MessageBoxExButtons.Retry);
                     messageBox.NativeForm.CustomCancelButton = messageBox.AddButton(MessageBoxExButtons.Cancel, defaultButton == MessageBoxExButtons.Cancel);
-                }
-                else if ((buttons & MessageBoxExButtons.Yes) == MessageBoxExButtons.Yes &&
-                    (buttons & MessageBoxExButtons.No) == MessageBoxExButtons.No)
-                {
-                    if (defaultButton == MessageBoxExButtons.Noneset)
-                        messageBox.AddButton(MessageBoxExButtons.Yes, true);
-                    else
-                        messageBox.AddButton(MessageBoxExButtons.Yes, defaultButton == MessageBoxExButtons.Yes);
-                    messageBox.NativeForm.CustomCancelButton = messageBox.AddButton(MessageBoxExButtons.No, defaultButton == MessageBoxExButtons.No);
                 }
                 else if ((buttons & MessageBoxExButtons.Yes) == MessageBoxExButtons.Yes &&
                     (buttons & MessageBoxExButtons.No) == MessageBoxExButtons.No &&
@@ -3231,6 +3267,20 @@ namespace ObroVik.Projects.Common
                         messageBox.AddButton(MessageBoxExButtons.Yes, defaultButton == MessageBoxExButtons.Yes);
                     messageBox.AddButton(MessageBoxExButtons.No, defaultButton == MessageBoxExButtons.No);
                     messageBox.NativeForm.CustomCancelButton = messageBox.AddButton(MessageBoxExButtons.Cancel, defaultButton == MessageBoxExButtons.Cancel);
+                }
+                else if ((buttons & MessageBoxExButtons.Cancel) == MessageBoxExButtons.Cancel)
+                {
+                    messageBox.AddButton(MessageBoxExButtons.Ok, defaultButton == MessageBoxExButtons.Noneset ? true : false);
+                    messageBox.NativeForm.CustomCancelButton = messageBox.AddButton(MessageBoxExButtons.Cancel, defaultButton == MessageBoxExButtons.Cancel);
+                }
+                else if ((buttons & MessageBoxExButtons.Yes) == MessageBoxExButtons.Yes &&
+                    (buttons & MessageBoxExButtons.No) == MessageBoxExButtons.No)
+                {
+                    if (defaultButton == MessageBoxExButtons.Noneset)
+                        messageBox.AddButton(MessageBoxExButtons.Yes, true);
+                    else
+                        messageBox.AddButton(MessageBoxExButtons.Yes, defaultButton == MessageBoxExButtons.Yes);
+                    messageBox.NativeForm.CustomCancelButton = messageBox.AddButton(MessageBoxExButtons.No, defaultButton == MessageBoxExButtons.No);
                 }
                 else
                 {
