@@ -2651,7 +2651,10 @@ namespace ObroVik.Projects.Common
                 {
                     publishUrl = Path.Combine(publishUrl, "version_info.xml");
                     string tempPath = Environment.GetFolderPath(Environment.SpecialFolder.InternetCache);
-                    tempPath = Path.Combine(tempPath, @"Low\version_info.xml");
+                    tempPath = Path.Combine(tempPath, "Low");
+                    if (!Directory.Exists(tempPath))
+                        Directory.CreateDirectory(tempPath);
+                    tempPath = Path.Combine(tempPath, "version_info.xml");
                     File.Copy(publishUrl, tempPath, true);
                     verInfo = tempPath;
                 }
