@@ -1272,7 +1272,7 @@ namespace ObroVik.Projects.Common
 			return pia[0];
 		}
 
-
+		
 		/// <summary>
 		/// Reads the versions of a type library registered under HKEY_CLASSES_ROOT\TypeLib, ordered by
 		/// version so that the newest is last; pathName gets the newest one's type library path.
