@@ -97,12 +97,12 @@ namespace ObroVik.Projects.Common {
 
 		protected override void OnLoad(EventArgs e) {
 			iconBox.Location = new Point(Gap, Gap);
-			int textLeft = iconBox.Visible ? Gap + iconBox.Width + Gap : Gap;
+			int textLeft = iconBox.Image != null ? Gap + iconBox.Width + Gap : Gap;
 			Size textSize = TextRenderer.MeasureText(messageLabel.Text, Font, new Size(MaxTextWidth, 0), TextFormatFlags.WordBreak);
 			messageLabel.Bounds = new Rectangle(textLeft, Gap, textSize.Width, textSize.Height);
 			int buttonsWidth = buttonPanel.Controls.Count * (ButtonWidth + ButtonSpacing) - ButtonSpacing;
 			int width = Math.Max(messageLabel.Right, buttonsWidth + Gap) + Gap;
-			int top = Math.Max(messageLabel.Bottom, iconBox.Visible ? iconBox.Bottom : 0) + Gap;
+			int top = Math.Max(messageLabel.Bottom, iconBox.Image != null ? iconBox.Bottom : 0) + Gap;
 			buttonPanel.Bounds = new Rectangle(width - Gap - buttonsWidth, top, buttonsWidth, ButtonHeight);
 			for (int i = 0; i < buttonPanel.Controls.Count; i++)
 				buttonPanel.Controls[i].Bounds = new Rectangle(i * (ButtonWidth + ButtonSpacing), 0, ButtonWidth, ButtonHeight);
