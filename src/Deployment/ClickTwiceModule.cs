@@ -55,9 +55,9 @@ namespace ObroVik.Deployment
 		Basic = 3,
 		Reduced = 4,
 		Full = 5,
-		EndDialog = 0x20,
+		EndDialog = 0x80,
 		ProgressOnly = 0x40,
-		HideCancel = 0x80,
+		HideCancel = 0x20,
 		SourceResOnly = 0x100,
 		Default = 1
 	}

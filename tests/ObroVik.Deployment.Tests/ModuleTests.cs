@@ -40,7 +40,7 @@ namespace ObroVik.Deployment.Tests
 			object[] install = { "/qb", (uint)OBDELIXMsiInstallUILevel.Basic, false };
 			module.DoBeforeInstall(install);
 			Assert.Equal("/qb A=1", install[0]);
-			Assert.Equal(0x85u, Convert.ToUInt32(install[1]));
+			Assert.Equal(0x25u, Convert.ToUInt32(install[1]));
 			Assert.Equal(false, install[2]);
 
 			object[] action = { 0 };
