@@ -73,6 +73,13 @@ namespace ObroVik.Deployment.Tests
 		}
 
 		[Fact]
+		public void AWindowRectangleKeepsItsEdges()
+		{
+			System.Drawing.Rectangle bounds = new System.Drawing.Rectangle(10, 20, 300, 200);
+			Assert.Equal(bounds, new WinAPI.RECT(bounds).ToRectangle());
+		}
+
+		[Fact]
 		public void AHandlersExceptionIsShownInTheErrorDialogAndTheCallReturns()
 		{
 			OBDELIXClickTwiceModule module = new OBDELIXClickTwiceModule();

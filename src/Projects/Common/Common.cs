@@ -353,7 +353,7 @@ namespace ObroVik.Projects.Common
 
 			public Rectangle ToRectangle()
 			{
-				return new Rectangle(Left, Top, Right, Bottom - 1);
+				return Rectangle.FromLTRB(Left, Top, Right, Bottom);
 			}
 		}
 
