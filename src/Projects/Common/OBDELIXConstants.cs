@@ -318,7 +318,7 @@ namespace ObroVik.Projects.Common
                                                             "",
                                                             "Microsoft.Office.Interop.InfoPath, Version=12.0.0.0, Culture=neutral, PublicKeyToken=71E9BCE111E9429C",
                                                             "Microsoft.Office.Interop.InfoPath, Version=14.0.0.0, Culture=neutral, PublicKeyToken=71E9BCE111E9429C",
-                                                            "Microsoft.Office.Interop.InfoPath, Version=14.0.0.0, Culture=neutral, PublicKeyToken=71E9BCE111E9429C"};
+                                                            "Microsoft.Office.Interop.InfoPath, Version=15.0.0.0, Culture=neutral, PublicKeyToken=71E9BCE111E9429C"};
 
         /// <summary>
         /// Only slot 2 holds a name; every other index yields an empty string.
