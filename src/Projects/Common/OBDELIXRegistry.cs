@@ -604,7 +604,7 @@ namespace ObroVik.Projects.Common
                     {
                         dwType = 1;
                         ptr = Marshal.StringToHGlobalUni((string)value);
-                        valueLength = ((string)value).Length * 2;
+                        valueLength = (((string)value).Length + 1) * 2;
                     }
                     else if (value is byte[])
                     {
@@ -681,7 +681,10 @@ namespace ObroVik.Projects.Common
                     if (dwType != 0 && ptr != IntPtr.Zero && ObroVik.Projects.Common.WinAPI.RegQueryValueEx(hRootKey, ref strValue, 0, ref dwType, ptr, ref valueLength) == 0)
                     {
                         if (dwType == 1 || dwType == 2 || dwType == 7)
-                            value = Marshal.PtrToStringAuto(ptr);
+                        {
+                            string text = Marshal.PtrToStringUni(ptr, valueLength / 2).TrimEnd('\0');
+                            value = dwType == 7 ? (object)text.Split('\0') : text;
+                        }
                         else if (dwType == 3)
                         {
                             value = new byte[valueLength];

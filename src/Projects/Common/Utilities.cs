@@ -127,7 +127,7 @@ namespace ObroVik.Projects.Common
 					{
 						dwType = (int)RegistryValueKind.String;
 						ptr = System.Runtime.InteropServices.Marshal.StringToHGlobalUni((string)value);
-						cbData = ((string)value).Length * 2;
+						cbData = (((string)value).Length + 1) * 2;
 					}
 					else if(value is byte[])
 					{
@@ -186,7 +186,8 @@ namespace ObroVik.Projects.Common
 						if(valType == (int)RegistryValueKind.String || valType == (int)RegistryValueKind.ExpandString
 							|| valType == (int)RegistryValueKind.MultiString)
 						{
-							value = Marshal.PtrToStringAuto(ptr);
+							string text = Marshal.PtrToStringUni(ptr, cbData / 2).TrimEnd('\0');
+							value = valType == (int)RegistryValueKind.MultiString ? (object)text.Split('\0') : text;
 						}
 						else if(valType == (int)RegistryValueKind.Binary)
 						{
