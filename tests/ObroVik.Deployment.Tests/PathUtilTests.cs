@@ -39,7 +39,7 @@ namespace ObroVik.Deployment.Tests
 			Assert.Equal("/srv/img/a.png", PathUtil.Resolve("../img/a.png", "/srv/site"));
 			Assert.Equal("http://" + Environment.MachineName.ToLowerInvariant() + ":8080/x", PathUtil.Resolve("http://LocalHost:8080/x"));
 			Assert.Equal("/etc/x", PathUtil.Resolve("/etc/x", "/srv"));
-			Assert.Equal("file:///srv/site/a%20b.txt", PathUtil.Format("a b.txt", "/srv/site"));
+			Assert.Equal("/srv/site/a b.txt", PathUtil.Format("a b.txt", "/srv/site"));
 			Assert.Equal("a/", PathUtil.AddTrailingSlash("a"));
 			Assert.Equal("a\\b/", PathUtil.AddTrailingSlash("a\\b"));
 			Assert.Equal("/srv/x", PathUtil.GetLocalPath("file:///srv/x"));

@@ -442,7 +442,7 @@ namespace ObroVik.Projects.Common
 				return path;
 
 			Uri xUrl = new Uri(PathUtil.Resolve(path, fullPath));
-			return xUrl.AbsoluteUri;
+			return xUrl.IsFile ? xUrl.LocalPath : xUrl.AbsoluteUri;
 		}
 
 		/// <summary>
@@ -699,7 +699,7 @@ namespace ObroVik.Projects.Common
 			// A HEAD request avoids downloading the body. Any exception returns false, including
 			// WebException for error status codes, an unsupported scheme and a null or malformed
 			// url. The finally block closes the response even on the success path, after the
-			// return value is chosen.
+			// return value is chosen; the response of an error status is closed in its catch.
 			WebRequest xWeb = null;
 			WebResponse xResponse = null;
 			try
@@ -708,6 +708,11 @@ namespace ObroVik.Projects.Common
 				xWeb.Method = "HEAD";
 				xResponse = xWeb.GetResponse();
 				return true;
+			}
+			catch (WebException ex)
+			{
+				if (ex.Response != null) ex.Response.Close();
+				return false;
 			}
 			catch
 			{
