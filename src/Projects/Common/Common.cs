@@ -811,7 +811,7 @@ namespace ObroVik.Projects.Common
 				CreateBindCtx(0, out pc);
 				iMoniker[0].GetDisplayName(pc, null, out displayName);
 				if (displayName.StartsWith("!VisualStudio.DTE") 
-					&& displayName.EndsWith(currentProcessId))
+					&& displayName.EndsWith(":" + currentProcessId))
 				{
 					ie.GetObject(iMoniker[0], out o);
 					return o;
@@ -867,10 +867,15 @@ namespace ObroVik.Projects.Common
 			String iconName = String.Empty;
 			try
 			{
-				// GetDTE runs only while the cache is empty. If it throws, the catch below leaves
-				// iconName empty, since no name has been chosen yet.
-				if(_DTE == null)
-					_DTE = GetDTE();
+				// GetDTE runs only while the cache is empty. If it throws, the cache stays empty and
+				// the version falls back to "8", as GetDTEVersion does.
+				try
+				{
+					if(_DTE == null)
+						_DTE = GetDTE();
+				}
+				catch (Exception)
+				{ }
 				if (iconNames != null && iconNames.Length > 0)
 				{
 					//if we fail to obtain the version of DTE, iconName is set to [File name without extension]-8.ico
