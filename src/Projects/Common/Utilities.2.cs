@@ -256,7 +256,7 @@ namespace ObroVik.Projects.Common
 		///	IN  HANDLE	ProcessHandle,
 		/// IN  DWORD	DesiredAccess,
 		/// OUT PHANDLE TokenHandle )
-		[DllImport("Advapi32.dll")]
+		[DllImport("Advapi32.dll", SetLastError = true)]
 		static extern bool OpenProcessToken(	IntPtr	processHandle,
 												uint	desiredAccess,
 										out IntPtr	tokenHandle);
@@ -268,7 +268,7 @@ namespace ObroVik.Projects.Common
 		/// IN  SECURITY_IMPERSONATION_LEVEL	ImpersonationLevel,
 		/// IN  TOKEN_TYPE						TokenType,
 		/// OUT PHANDLE							phNewToken );
-		[DllImport("Advapi32.dll", CharSet = CharSet.Auto)]
+		[DllImport("Advapi32.dll", CharSet = CharSet.Auto, SetLastError = true)]
 		static extern bool DuplicateTokenEx(IntPtr		hExistingToken,
 											uint		dwDesiredAccess,
 											IntPtr		lpTokenAttributes,
@@ -301,7 +301,7 @@ namespace ObroVik.Projects.Common
 											IntPtr	lpStartupInfo,
 											IntPtr	lpProcessInformation);
 
-		[DllImport("Advapi32.dll", CharSet = CharSet.Auto)]
+		[DllImport("Advapi32.dll", CharSet = CharSet.Auto, SetLastError = true)]
 		static extern bool CreateProcessAsUser(			IntPtr	hToken,
 			[MarshalAs(UnmanagedType.LPTStr)]string		lpApplicationName,
 			[MarshalAs(UnmanagedType.LPTStr)]string		lpCommandLine,
@@ -1386,7 +1386,8 @@ namespace ObroVik.Projects.Common
 									process.StartInfo.RedirectStandardOutput = false;
 									process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 									process.Start();
-									process.WaitForExit(300000);
+									if (!process.WaitForExit(300000))
+										throw new System.TimeoutException("The type library importer did not finish in five minutes.");
 									if (process.ExitCode != 0)
 										throw new System.ComponentModel.Win32Exception(process.ExitCode);
 									resultList.Add(destFileName);
@@ -2100,18 +2101,22 @@ namespace ObroVik.Projects.Common
         #region EmbedFileSystem
         public static byte[] GetEmbeddedStream(string resourceName)
         {
-            Stream s = typeof(Utilities).Assembly.GetManifestResourceStream(resourceName);
-            byte[] data = new byte[s.Length];
-            s.Read(data, 0, (int)s.Length);
-            return data;
+            using (Stream s = typeof(Utilities).Assembly.GetManifestResourceStream(resourceName))
+            {
+                byte[] data = new byte[s.Length];
+                s.Read(data, 0, (int)s.Length);
+                return data;
+            }
         }
 
         public static string GetEmbeddedStream_s(string resourceName)
         {
-            Stream s = typeof(Utilities).Assembly.GetManifestResourceStream(resourceName);
-            byte[] data = new byte[s.Length];
-            s.Read(data, 0, (int)s.Length);
-            return System.Text.Encoding.UTF8.GetString(data);
+            using (Stream s = typeof(Utilities).Assembly.GetManifestResourceStream(resourceName))
+            {
+                byte[] data = new byte[s.Length];
+                s.Read(data, 0, (int)s.Length);
+                return System.Text.Encoding.UTF8.GetString(data);
+            }
         }
 
         public static Bitmap GetEmbeddedBitmap(String resourceName)
@@ -2457,7 +2462,7 @@ namespace ObroVik.Projects.Common
                 int pos = hostVersion.IndexOf('.');
                 if (pos < 0)
                     pos = hostVersion.IndexOf(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
-                retVal = Convert.ToInt32(hostVersion.Substring(0, pos));
+                retVal = Convert.ToInt32(pos < 0 ? hostVersion : hostVersion.Substring(0, pos));
             }
             catch
             { }
@@ -2960,14 +2965,14 @@ namespace ObroVik.Projects.Common
                 // Obtain a handle to the access token of the current process
                 if (!Utilities.OpenProcessToken(Utilities.GetCurrentProcess(),
                     TOKEN_ASSIGN_PRIMARY | TOKEN_DUPLICATE | TOKEN_QUERY | TOKEN_ADJUST_DEFAULT, out hToken))
-                    throw new Win32Exception(Utilities.GetLastError());
+                    throw new Win32Exception(Marshal.GetLastWin32Error());
 
                 if (!Utilities.DuplicateTokenEx(hToken, 0, IntPtr.Zero, 2, 1, ref newToken))
-                    throw new Win32Exception(Utilities.GetLastError());
+                    throw new Win32Exception(Marshal.GetLastWin32Error());
 
                 if (!Utilities.CreateProcessAsUser(newToken, null, fullPath,
                     IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, ref si, ref pi))
-                    throw new Win32Exception(Utilities.GetLastError());
+                    throw new Win32Exception(Marshal.GetLastWin32Error());
             }
             finally
             {
@@ -3680,13 +3685,13 @@ namespace ObroVik.Projects.Common
         public static void FtpDownloadFile(string serverUri, string filePath,
 			int ftpAnonimous, string ftpUserName, string ftpPassword)
         {
-            WebClient request = new WebClient();
-
-			request.Credentials = new System.Net.NetworkCredential((ftpAnonimous == (int)ObroVik.Common.FTP_LOGIN_TYPE.ftpAnonimous) ?
-				@"anonymous" : ftpUserName, string.IsNullOrEmpty(ftpPassword) ? null : ftpPassword);
-            byte[] newFileData = request.DownloadData(serverUri);
-            string fileString = System.Text.Encoding.Default.GetString(newFileData);
-            SaveItem(filePath, fileString);
+            using (WebClient request = new WebClient())
+            {
+				request.Credentials = new System.Net.NetworkCredential((ftpAnonimous == (int)ObroVik.Common.FTP_LOGIN_TYPE.ftpAnonimous) ?
+					@"anonymous" : ftpUserName, string.IsNullOrEmpty(ftpPassword) ? null : ftpPassword);
+                byte[] newFileData = request.DownloadData(serverUri);
+                SaveDataItem(filePath, newFileData);
+            }
         }
 
         public static System.Net.FtpWebRequest FtpGetRequest(string serverUri, System.Net.ICredentials credentials,
@@ -3798,9 +3803,10 @@ namespace ObroVik.Projects.Common
             System.Net.FtpWebRequest request = FtpGetRequest(serverUri, credentials, ftpPassiveMode);
             request.Method = System.Net.WebRequestMethods.Ftp.ListDirectory;
             request.Credentials = credentials;
+            System.Net.FtpWebResponse response = null;
             try
             {
-                System.Net.FtpWebResponse response = (System.Net.FtpWebResponse)request.GetResponse();
+                response = (System.Net.FtpWebResponse)request.GetResponse();
                 Stream responseStream = response.GetResponseStream();
                 StreamReader streamReader = new StreamReader(responseStream, System.Text.Encoding.Default);
                 // directories data
@@ -3812,6 +3818,8 @@ namespace ObroVik.Projects.Common
             }
             catch (Exception)
             {
+                if (response != null)
+                    response.Close();
                 return null;
             }
             return directoryList;
