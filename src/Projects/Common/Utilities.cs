@@ -972,9 +972,9 @@ namespace ObroVik.Projects.Common
 			return false;
 		}
 
-		public static bool CompareOBDELIXStrings(string str1, string str2, bool ignorCase)
+		public static bool CompareOBDELIXStrings(string str1, string str2, bool ignoreCase)
 		{
-			if (String.Compare(str1, str2, ignorCase, Utilities.OBDELIXCultureInfo) == 0)
+			if (String.Compare(str1, str2, ignoreCase, Utilities.OBDELIXCultureInfo) == 0)
 				return true;
 
 			return false;
@@ -1049,26 +1049,26 @@ namespace ObroVik.Projects.Common
 				{
 					// We check if we have the required files in the current directory
 					object oldValue = string.Empty;
-					string text1 = string.Empty;
+					string location = string.Empty;
 					node.GetValue("CodeBase", ref oldValue);
-					text1 = (string) oldValue;
-					if (text1 == string.Empty)
-						text1 = t.Assembly.CodeBase;
-					text1 = text1.Replace("file:///", string.Empty);
-					text1 = Path.GetDirectoryName(text1);
+					location = (string) oldValue;
+					if (location == string.Empty)
+						location = t.Assembly.CodeBase;
+					location = location.Replace("file:///", string.Empty);
+					location = Path.GetDirectoryName(location);
 					//adxloader
 					string ldrPath;
 					if (key.TargetRegistryHive == OBDELIXTargetRegistryHive.trh64Bits)
-						ldrPath = Path.Combine(text1, "adxloader64.dll");
+						ldrPath = Path.Combine(location, "adxloader64.dll");
 					else
-						ldrPath = Path.Combine(text1, "adxloader.dll");
+						ldrPath = Path.Combine(location, "adxloader.dll");
 					result = File.Exists(ldrPath);
 					if (!result)
 					{
 						if (key.TargetRegistryHive == OBDELIXTargetRegistryHive.trh64Bits)
-							ldrPath = Path.Combine(text1, "adxloader64." + t.Assembly.GetName().Name + ".dll");
+							ldrPath = Path.Combine(location, "adxloader64." + t.Assembly.GetName().Name + ".dll");
 						else
-							ldrPath = Path.Combine(text1, "adxloader." + t.Assembly.GetName().Name + ".dll");
+							ldrPath = Path.Combine(location, "adxloader." + t.Assembly.GetName().Name + ".dll");
 						result = File.Exists(ldrPath);
 					}
 					
@@ -1320,7 +1320,7 @@ namespace ObroVik.Projects.Common
 
 		public static ArrayList CreateInterops(string newProjectLocation, string obdelixBinDir, 
 			string importerPath, bool versionNeutral, string[] interopIDs, 
-			string[] interopNamespaces, string[] interopList, string snkFile, bool sigh)
+			string[] interopNamespaces, string[] interopList, string snkFile, bool sign)
 		{
 			ArrayList resultList= new ArrayList();
 
@@ -1366,7 +1366,7 @@ namespace ObroVik.Projects.Common
 						}
 						else
 						{
-							if (sigh && !File.Exists(snkFile))
+							if (sign && !File.Exists(snkFile))
 								continue;
 							string destFileName = Path.Combine(interopsPath, interopList[i]);
 							if (!File.Exists(destFileName))
@@ -1376,7 +1376,7 @@ namespace ObroVik.Projects.Common
 								{
 									process = new Process();
 									process.StartInfo.FileName = importerPath;
-									if (sigh)
+									if (sign)
 										process.StartInfo.Arguments = "/nologo /silent \"" + pia.TlbFullPath + 
 										"\" /keyfile:\"" + snkFile + "\" /out:\"" + destFileName + "\" /namespace:" + interopNamespaces[i];
 									else
@@ -2388,24 +2388,24 @@ namespace ObroVik.Projects.Common
             {
                 if (node.CurrentKey != null)
                 {
-                    using (OBDELIXRegistry registry1 = OBDELIXRegistry.OpenSubKey(node, tlbVersion, false))
+                    using (OBDELIXRegistry versionKey = OBDELIXRegistry.OpenSubKey(node, tlbVersion, false))
                     {
-                        if (registry1.CurrentKey != null)
+                        if (versionKey.CurrentKey != null)
                         {
-                            using (OBDELIXRegistry registry2 = OBDELIXRegistry.OpenSubKey(registry1, "0\\win32", false))
+                            using (OBDELIXRegistry win32Key = OBDELIXRegistry.OpenSubKey(versionKey, "0\\win32", false))
                             {
-                                if (registry2.CurrentKey != null)
+                                if (win32Key.CurrentKey != null)
                                 {
-                                    result = (string)registry2.CurrentKey.GetValue(string.Empty, string.Empty);
+                                    result = (string)win32Key.CurrentKey.GetValue(string.Empty, string.Empty);
                                     result = Path.GetFullPath(result);
                                 }
                                 else
                                 {
-                                    using (OBDELIXRegistry registry3 = OBDELIXRegistry.OpenSubKey(registry1, "0\\win64", false))
+                                    using (OBDELIXRegistry win64Key = OBDELIXRegistry.OpenSubKey(versionKey, "0\\win64", false))
                                     {
-                                        if (registry3.CurrentKey != null)
+                                        if (win64Key.CurrentKey != null)
                                         {
-                                            result = (string)registry3.CurrentKey.GetValue(string.Empty, string.Empty);
+                                            result = (string)win64Key.CurrentKey.GetValue(string.Empty, string.Empty);
                                             result = Path.GetFullPath(result);
                                         }
                                     }
@@ -2531,11 +2531,11 @@ namespace ObroVik.Projects.Common
                         reader.Close();
                 }
 
-                XmlNodeList xutilitiesList = document.GetElementsByTagName("loaderSettings");
-                if (xutilitiesList.Count > 0)
+                XmlNodeList xsettingsList = document.GetElementsByTagName("loaderSettings");
+                if (xsettingsList.Count > 0)
                 {
-                    XmlNode xutilitiesNode = xutilitiesList[0];
-                    XmlAttribute priv = xutilitiesNode.Attributes["privileges"];
+                    XmlNode xsettingsNode = xsettingsList[0];
+                    XmlAttribute priv = xsettingsNode.Attributes["privileges"];
                     if (priv != null)
                         elevated = !CompareOBDELIXStrings(priv.Value, "user");
                 }
@@ -2735,16 +2735,16 @@ namespace ObroVik.Projects.Common
             }
 
             string appName;
-            XmlElement xUtilities = document.DocumentElement;
-            if (xUtilities != null)
+            XmlElement xRoot = document.DocumentElement;
+            if (xRoot != null)
             {
-                XmlAttribute attr = xUtilities.Attributes["name"];
+                XmlAttribute attr = xRoot.Attributes["name"];
                 appName = attr.Value;
-                if (xUtilities.HasChildNodes)
+                if (xRoot.HasChildNodes)
                 {
                     XmlNode xProduct = null;
                     XmlNode xNode;
-                    XmlNodeList nodeList = xUtilities.ChildNodes;
+                    XmlNodeList nodeList = xRoot.ChildNodes;
                     for (int i = 0; i < nodeList.Count; i++)
                     {
                         xNode = nodeList[i];
@@ -3154,10 +3154,10 @@ namespace ObroVik.Projects.Common
 
                     XmlNode xTree;
                     XmlElement xElem;
-                    XmlElement xUtilities = document.DocumentElement;
-                    for (int i = 0; i < xUtilities.ChildNodes.Count; i++)
+                    XmlElement xRoot = document.DocumentElement;
+                    for (int i = 0; i < xRoot.ChildNodes.Count; i++)
                     {
-                        xTree = xUtilities.ChildNodes[i];
+                        xTree = xRoot.ChildNodes[i];
                         if (CompareOBDELIXStrings(xTree.Name, "loaderSettings"))
                         {
                             xElem = xTree["logFileLocation"];
@@ -3683,11 +3683,11 @@ namespace ObroVik.Projects.Common
 
         // FTP support
         public static void FtpDownloadFile(string serverUri, string filePath,
-			int ftpAnonimous, string ftpUserName, string ftpPassword)
+			int ftpLoginType, string ftpUserName, string ftpPassword)
         {
             using (WebClient request = new WebClient())
             {
-				request.Credentials = new System.Net.NetworkCredential((ftpAnonimous == (int)ObroVik.Common.FTP_LOGIN_TYPE.ftpAnonimous) ?
+				request.Credentials = new System.Net.NetworkCredential((ftpLoginType == (int)ObroVik.Common.FTP_LOGIN_TYPE.ftpAnonimous) ?
 					@"anonymous" : ftpUserName, string.IsNullOrEmpty(ftpPassword) ? null : ftpPassword);
                 byte[] newFileData = request.DownloadData(serverUri);
                 SaveDataItem(filePath, newFileData);
