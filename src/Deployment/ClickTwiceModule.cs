@@ -274,7 +274,7 @@ namespace ObroVik.Deployment
 		}
 		System.Windows.Forms.IWin32Window IApplicationContext.ParentWindowHandle
 		{
-			get {return (IWin32Window) this;}
+			get {return this;}
 		}
 		#endregion
 
@@ -295,7 +295,7 @@ namespace ObroVik.Deployment
 				}
 				catch(System.Exception ex)
 				{
-					OBDELIXExceptionManager.ShowDialog((IApplicationContext)this, OBDELIXExternalException.Wrap(ex), MessageBoxButtons.OK, MessageBoxIcon.Hand, OBDELIXExceptionManager.UserErrorDefaultButton.Default);
+					OBDELIXExceptionManager.ShowDialog(this, OBDELIXExternalException.Wrap(ex), MessageBoxButtons.OK, MessageBoxIcon.Hand, OBDELIXExceptionManager.UserErrorDefaultButton.Default);
 				}
 			}
 		}
@@ -317,7 +317,7 @@ namespace ObroVik.Deployment
 				}
 				catch(System.Exception ex)
 				{
-					OBDELIXExceptionManager.ShowDialog((IApplicationContext)this, OBDELIXExternalException.Wrap(ex), MessageBoxButtons.OK, MessageBoxIcon.Hand, OBDELIXExceptionManager.UserErrorDefaultButton.Default);
+					OBDELIXExceptionManager.ShowDialog(this, OBDELIXExternalException.Wrap(ex), MessageBoxButtons.OK, MessageBoxIcon.Hand, OBDELIXExceptionManager.UserErrorDefaultButton.Default);
 				}
 			}
 		}
@@ -339,7 +339,7 @@ namespace ObroVik.Deployment
 				}
 				catch(System.Exception ex)
 				{
-					OBDELIXExceptionManager.ShowDialog((IApplicationContext)this, OBDELIXExternalException.Wrap(ex), MessageBoxButtons.OK, MessageBoxIcon.Hand, OBDELIXExceptionManager.UserErrorDefaultButton.Default);
+					OBDELIXExceptionManager.ShowDialog(this, OBDELIXExternalException.Wrap(ex), MessageBoxButtons.OK, MessageBoxIcon.Hand, OBDELIXExceptionManager.UserErrorDefaultButton.Default);
 				}
 			}
 		}
@@ -355,7 +355,7 @@ namespace ObroVik.Deployment
 				}
 				catch(System.Exception ex)
 				{
-					OBDELIXExceptionManager.ShowDialog((IApplicationContext)this, OBDELIXExternalException.Wrap(ex), MessageBoxButtons.OK, MessageBoxIcon.Hand, OBDELIXExceptionManager.UserErrorDefaultButton.Default);
+					OBDELIXExceptionManager.ShowDialog(this, OBDELIXExternalException.Wrap(ex), MessageBoxButtons.OK, MessageBoxIcon.Hand, OBDELIXExceptionManager.UserErrorDefaultButton.Default);
 				}
 			}
 		}
@@ -373,7 +373,7 @@ namespace ObroVik.Deployment
 				}
 				catch(System.Exception ex)
 				{
-					OBDELIXExceptionManager.ShowDialog((IApplicationContext)this, OBDELIXExternalException.Wrap(ex), MessageBoxButtons.OK, MessageBoxIcon.Hand, OBDELIXExceptionManager.UserErrorDefaultButton.Default);
+					OBDELIXExceptionManager.ShowDialog(this, OBDELIXExternalException.Wrap(ex), MessageBoxButtons.OK, MessageBoxIcon.Hand, OBDELIXExceptionManager.UserErrorDefaultButton.Default);
 				}
 			}
 		}

@@ -229,7 +229,7 @@ namespace ObroVik.Projects.Common
 				if (key != null)
 				{
 					key.Close();
-					((IDisposable)key).Dispose();
+					key.Dispose();
 				}
 			}
             this.keys.Clear();

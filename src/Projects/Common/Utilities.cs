@@ -2195,10 +2195,10 @@ namespace ObroVik.Projects.Common
                                                                             bits = 64;
                                                                     }
                                                                 }
-                                                                retVal.Add(((int)bits << 16) | (int)(major & 0xFFFF));
+                                                                retVal.Add((bits << 16) | (major & 0xFFFF));
                                                             }
                                                             else
-                                                                retVal.Add((int)major);
+                                                                retVal.Add(major);
                                                         }
                                                     }
                                                 }
@@ -2354,36 +2354,34 @@ namespace ObroVik.Projects.Common
 
         public static int IndexOfApp(int host)
         {
-            int num1 = host;
-            if (num1 == 1)
+            if (host == 1)
                 return 1;
-            if (num1 == 2)
+            if (host == 2)
                 return 2;
-            if (num1 == 4)
+            if (host == 4)
                 return 3;
-            if (num1 == 8)
+            if (host == 8)
                 return 4;
-            if (num1 == 16)
+            if (host == 16)
                 return 5;
-            if (num1 == 32)
+            if (host == 32)
                 return 6;
-            if (num1 == 0x40)
+            if (host == 0x40)
                 return 7;
-            if (num1 == 0x80)
+            if (host == 0x80)
                 return 8;
-            if (num1 == 0x100)
+            if (host == 0x100)
                 return 9;
-            if (num1 == 0x200)
+            if (host == 0x200)
                 return 10;
-            if (num1 == 0x400)
+            if (host == 0x400)
                 return 11;
             return 0;
         }
 
         public static bool IsOfficeInstalled(string tlbVersion)
         {
-            string result;
-            result = string.Empty;
+            string result = string.Empty;
             using (OBDELIXRegistry node = OBDELIXRegistry.ClassesRoot.OpenKey("TypeLib\\{2DF8D04C-5BFA-101B-BDE5-00AA0044DE52}", false))
             {
                 if (node.CurrentKey != null)
