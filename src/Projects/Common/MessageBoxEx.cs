@@ -31,7 +31,7 @@ namespace ObroVik.Projects.Common {
 		Abort = 8,
 		Retry = 16,
 		Ignore = 32,
-		AbortRetryIgnore = 56,
+		AbortRetryIgnore = Abort | Retry | Ignore,
 		OkCancel = Ok | Cancel,
 		RetryCancel = Retry | Cancel,
 		YesNo = Yes | No,

@@ -602,27 +602,27 @@ namespace ObroVik.Projects.Common
                     int dwType = 0;
                     if (value is string)
                     {
-                        dwType = 1;
+                        dwType = WinAPI.REG_SZ;
                         ptr = Marshal.StringToHGlobalUni((string)value);
                         valueLength = (((string)value).Length + 1) * 2;
                     }
                     else if (value is byte[])
                     {
-                        dwType = 3;
+                        dwType = WinAPI.REG_BINARY;
                         valueLength = ((byte[])value).Length;
                         ptr = Marshal.AllocHGlobal(valueLength);
                         Marshal.Copy((byte[])value, 0, ptr, valueLength);
                     }
                     else if (value is int || value is uint)
                     {
-                        dwType = 4;
+                        dwType = WinAPI.REG_DWORD;
                         valueLength = Marshal.SizeOf(typeof(int));
                         ptr = Marshal.AllocHGlobal(valueLength);
                         Marshal.WriteInt32(ptr, value is int ? (int)value : unchecked((int)(uint)value));
                     }
                     else if (value is long || value is ulong)
                     {
-                        dwType = 11;
+                        dwType = WinAPI.REG_QWORD;
                         valueLength = Marshal.SizeOf(typeof(long));
                         ptr = Marshal.AllocHGlobal(valueLength);
                         Marshal.WriteInt64(ptr, value is long ? (long)value : unchecked((long)(ulong)value));
@@ -680,19 +680,19 @@ namespace ObroVik.Projects.Common
                         ptr = Marshal.AllocHGlobal(valueLength);
                     if (dwType != 0 && ptr != IntPtr.Zero && ObroVik.Projects.Common.WinAPI.RegQueryValueEx(hRootKey, ref strValue, 0, ref dwType, ptr, ref valueLength) == 0)
                     {
-                        if (dwType == 1 || dwType == 2 || dwType == 7)
+                        if (dwType == WinAPI.REG_SZ || dwType == WinAPI.REG_EXPAND_SZ || dwType == WinAPI.REG_MULTI_SZ)
                         {
                             string text = Marshal.PtrToStringUni(ptr, valueLength / 2).TrimEnd('\0');
-                            value = dwType == 7 ? (object)text.Split('\0') : text;
+                            value = dwType == WinAPI.REG_MULTI_SZ ? (object)text.Split('\0') : text;
                         }
-                        else if (dwType == 3)
+                        else if (dwType == WinAPI.REG_BINARY)
                         {
                             value = new byte[valueLength];
                             Marshal.Copy(ptr, (byte[])value, 0, valueLength);
                         }
-                        else if (dwType == 4 || dwType == 4)
+                        else if (dwType == WinAPI.REG_DWORD || dwType == WinAPI.REG_DWORD_LITTLE_ENDIAN)
                             value = Marshal.ReadInt32(ptr, 0);
-                        else if (dwType == 11 || dwType == 11)
+                        else if (dwType == WinAPI.REG_QWORD || dwType == WinAPI.REG_QWORD_LITTLE_ENDIAN)
                             value = Marshal.ReadInt64(ptr, 0);
 
                         return true;
