@@ -194,11 +194,11 @@ namespace ObroVik.Projects.Common
 							value = new byte[cbData];
 							System.Runtime.InteropServices.Marshal.Copy(ptr, (byte[])value, 0, cbData);
 						}
-						else if(valType == (int)RegistryValueKind.DWord || valType == (int)RegistryValueKind.DWord)
+						else if(valType == (int)RegistryValueKind.DWord)
 						{
 							value = System.Runtime.InteropServices.Marshal.ReadInt32(ptr, 0);
 						}
-						else if((valType == (int)RegistryValueKind.QWord || valType == (int)RegistryValueKind.QWord))
+						else if(valType == (int)RegistryValueKind.QWord)
 						{
 							value = System.Runtime.InteropServices.Marshal.ReadInt64(ptr, 0);
 						}
